@@ -92,10 +92,11 @@ namespace BelmeniaReference
         {
             FtpWebRequest request = CreateRequest(prmFtpPath, WebRequestMethods.Ftp.UploadFile);
 
-            byte[] data = File.ReadAllBytes(prmLocalPath);
+            // 書込み中のログファイルも読めるように共有して開く
+            using (FileStream file = new FileStream(prmLocalPath, FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite))
             using (Stream stream = request.GetRequestStream())
             {
-                stream.Write(data, 0, data.Length);
+                file.CopyTo(stream);
             }
 
             request.GetResponse().Close();
