@@ -166,15 +166,13 @@ namespace VelroTec.Tests
         public void LogViewShowsEachGenerationNewestFirst()
         {
             Servers();
+            Generations("second generation");
             using (MainWindow main = new MainWindow())
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
                 Log.Output(Log.LogKindInfo, "older", "", false);
                 Log.Output(Log.LogKindError, "newer", "detail", false);
                 Logged("newer", since);
-                LogFileAccess.SetLogToXml(new System.Collections.Generic.List<LogData> { new LogData { Title = "second generation" } }, Define.LogSavePath.Replace(".xml", "1.xml"));
-                Log.Output(Log.LogKindInfo, "refresh", "", false);
-                Logged("refresh", since);
                 string first = null, second = null;
 
                 Answering(() => Call(main.Form, "BtnLogView_Click"), view =>
@@ -196,15 +194,12 @@ namespace VelroTec.Tests
         public void FullLogIsRotatedIntoTheOlderGenerations()
         {
             Servers();
+            Generations("generation 1", "generation 2", "generation 3");
             using (MainWindow main = new MainWindow())
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
                 Log.Output(Log.LogKindInfo, "fill", new string('x', (int)Log.LotateSize), false);
                 Logged("fill", since);
-                for (int i = 1; i < Log.Generation; i++)
-                {
-                    LogFileAccess.SetLogToXml(new System.Collections.Generic.List<LogData> { new LogData { Title = "generation " + i } }, Define.LogSavePath.Replace(".xml", i + ".xml"));
-                }
 
                 Log.Output(Log.LogKindInfo, "after", "", false);
 
@@ -254,6 +249,18 @@ namespace VelroTec.Tests
                 Assert.True(abort.Cancel);
                 Assert.False(ignore.Cancel);
                 Assert.Equal(-1, Get<int>(main.Form, "workStatus"));
+            }
+        }
+
+        /// <summary>
+        /// Before the window starts: an empty log0, and one entry in each older generation given.
+        /// </summary>
+        private static void Generations(params string[] titles)
+        {
+            System.IO.File.Delete(Define.LogSavePath.Replace(".xml", "0.xml"));
+            for (int i = 0; i < titles.Length; i++)
+            {
+                LogFileAccess.SetLogToXml(new System.Collections.Generic.List<LogData> { new LogData { Title = titles[i] } }, Define.LogSavePath.Replace(".xml", (i + 1) + ".xml"));
             }
         }
 

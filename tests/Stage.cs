@@ -252,7 +252,8 @@ namespace VelroTec.Tests
         }
 
         /// <summary>
-        /// Waits until the log writer has written an entry whose title starts so, since the given time.
+        /// Waits until the log writer has written an entry whose title starts so, since the given
+        /// time, and has read the generations again (Log.WholeLogList, which ログ表示 shows).
         /// </summary>
         public static LogData Logged(string title, DateTime since)
         {
@@ -261,11 +262,11 @@ namespace VelroTec.Tests
             {
                 try
                 {
-                    found = LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", "0.xml")).LastOrDefault(l => l.Title.StartsWith(title) && l.Date >= since);
+                    found = Log.WholeLogList.Count == Log.Generation ? Log.WholeLogList[0].LastOrDefault(l => l.Title.StartsWith(title) && l.Date >= since) : null;
                 }
-                catch (InvalidOperationException)
+                catch (ArgumentOutOfRangeException)
                 {
-                    // the writer is rewriting the file
+                    // the writer is reading the generations again
                 }
                 return found != null;
             });
