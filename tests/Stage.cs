@@ -67,6 +67,12 @@ namespace VelroTec.Tests
 
         private static ManualResetEvent StartUiThread()
         {
+            // the folders the start makes, for the dialogs that tests open without it
+            foreach (string dir in Define.DirList)
+            {
+                Directory.CreateDirectory(dir);
+            }
+
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
