@@ -238,7 +238,7 @@ namespace VelroTec.Tests
             using (MainWindow main = new MainWindow())
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
-                main.Form.GetType().GetField("workStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.Form, 1);
+                Set(main.Form, "workStatus", 1);
                 FormClosingEventArgs abort = new FormClosingEventArgs(CloseReason.UserClosing, false);
                 FormClosingEventArgs ignore = new FormClosingEventArgs(CloseReason.UserClosing, false);
 

@@ -48,7 +48,7 @@ namespace VelroTec.Tests
 
         public void Dispose()
         {
-            Form.GetType().GetField("workStatus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Form, -1);
+            Stage.Set(Form, "workStatus", -1);
             Thread.Sleep(200);
             Stage.OnUi(() => Form.Dispose());
         }
@@ -171,6 +171,11 @@ namespace VelroTec.Tests
         public static T Get<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        public static void Set(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
         public static void Until(Func<bool> condition)

@@ -36,7 +36,8 @@ namespace BelmeniaReference
                     string line;
                     while ((line = reader.ReadLine()) != null)
                     {
-                        if (line.TrimEnd('/').Substring(line.TrimEnd('/').LastIndexOf('/') + 1) == name)
+                        line = line.TrimEnd('/');
+                        if (line.Substring(line.LastIndexOf('/') + 1) == name)
                         {
                             return true;
                         }
