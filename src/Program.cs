@@ -28,7 +28,12 @@ namespace VelroTec
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new FrmMain());
+
+            // Monoは表示と同時にハンドルを作るとその作成中にLoadを呼び、Loadで始めたスレッドのInvokeが
+            // UIスレッドへ渡らない。先に非表示のままハンドルを作っておく
+            FrmMain frmMain = new FrmMain();
+            IntPtr handle = frmMain.Handle;
+            Application.Run(frmMain);
         }
     }
 }

@@ -34,6 +34,7 @@ namespace VelroTec.Tests
             Form = Stage.OnUi(() =>
             {
                 FrmMain form = new FrmMain();
+                IntPtr handle = form.Handle;
                 form.Show();
                 return form;
             });
@@ -67,6 +68,9 @@ namespace VelroTec.Tests
 
         private static ManualResetEvent StartUiThread()
         {
+            // a control touched off its own thread fails at once, instead of racing Mono's painting
+            Control.CheckForIllegalCrossThreadCalls = true;
+
             // the folders the start makes, for the dialogs that tests open without it
             foreach (string dir in Define.DirList)
             {
