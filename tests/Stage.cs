@@ -64,6 +64,7 @@ namespace VelroTec.Tests
         public static readonly string Run = Path.Combine(FindRoot(), ".run");
 
         private static Form host;
+        private static Exception failure;
         private static readonly ManualResetEvent Ready = StartUiThread();
 
         private static ManualResetEvent StartUiThread()
@@ -80,8 +81,16 @@ namespace VelroTec.Tests
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
-                host = new Form();
-                IntPtr handle = host.Handle;
+                try
+                {
+                    host = new Form();
+                    IntPtr handle = host.Handle;
+                }
+                catch (Exception ex)
+                {
+                    // the test host swallows a thread's exception: each test fails with it instead
+                    failure = ex;
+                }
                 ready.Set();
                 Application.Run();
             });
@@ -105,6 +114,10 @@ namespace VelroTec.Tests
         public static T OnUi<T>(Func<T> function)
         {
             Ready.WaitOne();
+            if (failure != null)
+            {
+                throw new InvalidOperationException("no UI thread (is the display up?)", failure);
+            }
             return (T)host.Invoke(function);
         }
 
@@ -127,12 +140,13 @@ namespace VelroTec.Tests
                 timer.Tick += (sender, e) =>
                 {
                     Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible && !seen.Contains(f));
-                    if (modal != null && texts.Count < answers.Length)
+                    if (modal != null)
                     {
                         seen.Add(modal);
                         FieldInfo message = modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         texts.Add(message == null ? modal.Text : (string)message.GetValue(modal));
-                        answers[texts.Count - 1](modal);
+                        // one more than the test answers is cancelled, so that the count fails instead of hanging
+                        (texts.Count <= answers.Length ? answers[texts.Count - 1] : Cancel)(modal);
                     }
                 };
                 timer.Start();
