@@ -64,8 +64,8 @@ namespace VelroTec
                 return;
             }
 
-            // This check ensures only ASCII digits reach int.Parse below. Signs, spaces and
-            // full-width digits are rejected.
+            // This check ensures only ASCII digits that fit in an int reach int.Parse below. Signs,
+            // spaces and full-width digits are rejected.
             if (!IsNumeric(this.TxtId.Text))
             {
                 MessageBox.Show("設定できるのは数値のみです", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -79,14 +79,15 @@ namespace VelroTec
                 return;
             }
 
-            // Duplicates are caught by exact text, so "7" and "07" count as different entries.
-            if (this.LstServerId.Items.Contains(this.TxtId.Text))
+            // The ID is listed without leading zeros, so "07" is caught as a duplicate of "7".
+            string serverId = int.Parse(this.TxtId.Text).ToString();
+            if (this.LstServerId.Items.Contains(serverId))
             {
                 MessageBox.Show("すでに登録済みです", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            this.LstServerId.Items.Add(this.TxtId.Text);
+            this.LstServerId.Items.Add(serverId);
             // Sorting is by text, not number: 10, 2, 9 lists as "10", "2", "9".
             this.LstServerId.Sorted = true;
         }
@@ -185,15 +186,15 @@ namespace VelroTec
         /// <param name="prmInput">入力値</param>
         public bool IsNumeric(string prmInput)
         {
-            // Returns true only for one or more ASCII digits. An empty string returns false, and
-            // leading zeros pass. This is public because FrmChangeDispachNum calls it through its
-            // Owner.
+            // Returns true only for one or more ASCII digits that fit in an int. An empty string
+            // returns false, and leading zeros pass. This is public because FrmChangeDispachNum
+            // calls it through its Owner.
             bool result = true;
 
             Regex regex = new Regex(@"^[0-9]+$");
             Match match = regex.Match(prmInput);
 
-            if (!match.Success)
+            if (!match.Success || !int.TryParse(prmInput, out int value))
             {
                 result = false;
             }

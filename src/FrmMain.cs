@@ -221,7 +221,7 @@ namespace VelroTec
 
                     serverList = PhpAccess.FindServerMaster();
 
-                    serverDic.Clear();
+                    serverDic = new Dictionary<int, ServerMasterEntity>();
 
                     foreach (ServerMasterEntity serverEntity in serverList)
                     {
@@ -271,7 +271,7 @@ namespace VelroTec
 
 
                     // 店舗登録漏れがあるか確認
-                    if (useShopNum <= allShopNum)
+                    if (useShopNum < allShopNum)
                     {
                         LblNoRegistShopNum.Visible = true;
                         LblNoRegistShopNum.Text = "未登録店舗:" + (allShopNum - useShopNum).ToString() + "件";
@@ -357,9 +357,11 @@ namespace VelroTec
 
         private void MainLoop(object prmObject)
         {
+            bool working = false;
             try
             {
-                workStatus = StatusWorking;
+                // 待機中なら作業中にする(終了中はそのまま)
+                working = Interlocked.CompareExchange(ref workStatus, StatusWorking, StatusWaiting) == StatusWaiting;
 
                 // サーバをチェックすべき時刻が未設定なら
                 // サーバをチェックすべき時刻を計算しなおし
@@ -438,6 +440,14 @@ namespace VelroTec
             catch (Exception ex)
             {
                 Log.Output(Log.LogKindError, "メインタイマーでエラー発生", ex.ToString(), false);
+            }
+            finally
+            {
+                // 作業中にした回だけ待機中に戻す
+                if (working)
+                {
+                    Interlocked.CompareExchange(ref workStatus, StatusWaiting, StatusWorking);
+                }
             }
         }
 
@@ -1053,6 +1063,8 @@ namespace VelroTec
             }
 
             PhpAccess.DeleteServerMaster(serverId);
+
+            GetDataFromDB();
         }
 
         private void SmiOpenRemoteDeskTop_Click(object sender, EventArgs e)
@@ -1066,8 +1078,9 @@ namespace VelroTec
                 process.StartInfo.Arguments = @"/v:" + serverIP;
                 process.Start();
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Output(Log.LogKindError, "リモートデスクトップ接続時にエラー発生", ex.ToString(), false);
             }
         }
 

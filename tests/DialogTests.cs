@@ -18,7 +18,7 @@ namespace VelroTec.Tests
             Servers(new object[] { 1, "1", 1 }, new object[] { 2, "1", 1 });
             FrmAddServerIdDialog dialog = OnUi(() => { FrmAddServerIdDialog form = new FrmAddServerIdDialog(); form.Show(); return form; });
             TextBox id = Get<TextBox>(dialog, "TxtId");
-            foreach (string[] refused in new[] { new[] { "", "IDを入力してください" }, new[] { "1a", "設定できるのは数値のみです" }, new[] { "00", "ID 0 は無効です" }, new[] { "2", "すでに登録済みです" } })
+            foreach (string[] refused in new[] { new[] { "", "IDを入力してください" }, new[] { "1a", "設定できるのは数値のみです" }, new[] { "00", "ID 0 は無効です" }, new[] { "99999999999", "設定できるのは数値のみです" }, new[] { "2", "すでに登録済みです" } })
             {
                 Assert.Equal(new[] { refused[1] }, Answering(() => { id.Text = refused[0]; Call(dialog, "BtnAdd_Click"); }, Ok));
             }
@@ -29,6 +29,10 @@ namespace VelroTec.Tests
                 Call(dialog, "BtnAdd_Click");
                 id.Text = "2";
                 Call(dialog, "BtnDelete_Click");
+                id.Text = "1";
+                Call(dialog, "BtnDelete_Click");
+                id.Text = "01";
+                Call(dialog, "BtnAdd_Click");
                 Call(dialog, "BtnSave_Click");
             });
 
@@ -49,6 +53,7 @@ namespace VelroTec.Tests
             {
                 DataGridView grid = Get<DataGridView>(counts, "dgvIdNumList");
                 Assert.Equal(new[] { "1", "3", "4" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+                grid.Rows[0].Cells[1].Value = "99999999999";
                 grid.Rows[1].Cells[1].Value = "5";
                 grid.Rows[2].Cells[1].Value = "-1";
                 Call(counts, "BtnSave_Click");
@@ -232,7 +237,7 @@ namespace VelroTec.Tests
         }
 
         [Fact]
-        public void ClosingDuringWorkAsksAndAbortKeepsTheWindowOpen()
+        public void ClosingAsksOnlyDuringWorkAndAbortKeepsTheWindowOpen()
         {
             Servers();
             using (MainWindow main = new MainWindow())
@@ -248,7 +253,13 @@ namespace VelroTec.Tests
 
                 Assert.True(abort.Cancel);
                 Assert.False(ignore.Cancel);
+                Call(main.Form, "MainLoop", (object)null);
                 Assert.Equal(-1, Get<int>(main.Form, "workStatus"));
+
+                // a finished tick leaves no work running
+                Set(main.Form, "workStatus", 0);
+                Call(main.Form, "MainLoop", (object)null);
+                Answering(() => Call(main.Form, "Main_FormClosing", null, new FormClosingEventArgs(CloseReason.UserClosing, false)));
             }
         }
 
