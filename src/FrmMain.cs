@@ -1167,11 +1167,12 @@ namespace VelroTec
                         List<LogData> settingList = LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", "0.xml"));
                         settingList.Add(setLogData);
                         LogFileAccess.SetLogToXml(settingList, Define.LogSavePath.Replace(".xml", "0.xml"));
-                        Log.WholeLogList.Clear();
+                        List<List<LogData>> wholeLogList = new List<List<LogData>>();
                         for (int i = 0; i < Log.Generation; i++)
                         {
-                            Log.WholeLogList.Add(LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", (i).ToString() + ".xml")));
+                            wholeLogList.Add(LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", (i).ToString() + ".xml")));
                         }
+                        Log.WholeLogList = wholeLogList;
                     }
                 }
                 else
