@@ -194,7 +194,7 @@ namespace VelroTec
             Regex regex = new Regex(@"^[0-9]+$");
             Match match = regex.Match(prmInput);
 
-            if (!match.Success || !int.TryParse(prmInput, out int value))
+            if (!match.Success || !int.TryParse(prmInput, out _))
             {
                 result = false;
             }
