@@ -396,11 +396,11 @@ namespace VelroTec
                         // 毎時0分時はレポートを送信
                         if (dt.Minute == 0)
                         {
-                            Thread ststusThread = new Thread(() =>
+                            Thread reportThread = new Thread(() =>
                             {
                                 SendReport();
                             });
-                            ststusThread.Start();
+                            reportThread.Start();
                         }
 
                         // ログファイルアップロード
@@ -851,8 +851,8 @@ namespace VelroTec
                 // メモリ
                 string memoryReport = this.GetMemoryReport();
 
-                string mailTo_11 = "ops.alpha@mail.example";
-                string mailTo_10 = "support@service.example";
+                string reportMailTo = "ops.alpha@mail.example";
+                string errorReportMailTo = "support@service.example";
                 string mailTitle = "【更新革命】定期レポート";
 
                 if (!string.IsNullOrEmpty(errorReport))
@@ -861,7 +861,7 @@ namespace VelroTec
                     reportBody = errorReport + "\r\n\r\n";
                     try
                     {
-                        MailUtil.SendMail(mailTo_10, mailTitle, errorReport);
+                        MailUtil.SendMail(errorReportMailTo, mailTitle, errorReport);
                     }
                     catch (Exception)
                     {
@@ -879,7 +879,7 @@ namespace VelroTec
 
                 reportBody += memoryReport;
 
-                MailUtil.SendMail(mailTo_11, mailTitle, reportBody);
+                MailUtil.SendMail(reportMailTo, mailTitle, reportBody);
 
                 if (!string.IsNullOrEmpty(errorReportHigh))
                 {
@@ -1112,7 +1112,7 @@ namespace VelroTec
 
         private void SmiConfirmIdPass_Click(object sender, EventArgs e)
         {
-            int serverId = (int)DgvServerList.SelectedRows[0].Cells["Serverid"].Value;
+            int serverId = (int)DgvServerList.SelectedRows[0].Cells["ServerId"].Value;
 
             FrmConfirmIdPassDialog frmConfirmIdPassDialog = new FrmConfirmIdPassDialog(serverDic[serverId]);
             frmConfirmIdPassDialog.ShowDialog();
