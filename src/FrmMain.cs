@@ -367,7 +367,7 @@ namespace VelroTec
                 // サーバをチェックすべき時刻を計算しなおし
                 if (DateTime.Compare(executeTime, CommonDefine.NullDate) == 0)
                 {
-                    diff = (((DateTime.Now.Minute) % Define.Interval) * 60 * 1000) + (DateTime.Now.Second * 1000);
+                    diff = ((DateTime.Now.Minute % Define.Interval) * 60 * 1000) + (DateTime.Now.Second * 1000);
                     wait = ((Define.Interval * 60 * 1000) - diff) / 1000;
 
                     executeTime = DateTime.Now.AddSeconds(wait);
@@ -411,7 +411,7 @@ namespace VelroTec
                         uploadLogThread.Start();
 
                         // サーバをチェックすべき時刻を計算しなおし
-                        diff = (((DateTime.Now.Minute) % Define.Interval) * 60 * 1000) + (DateTime.Now.Second * 1000);
+                        diff = ((DateTime.Now.Minute % Define.Interval) * 60 * 1000) + (DateTime.Now.Second * 1000);
                         wait = ((Define.Interval * 60 * 1000) - diff) / 1000;
 
                         executeTime = DateTime.Now.AddSeconds(wait);
@@ -431,7 +431,7 @@ namespace VelroTec
                 // サーバをチェックするべき時刻が来てなかったら次回までの時間を表示
                 if (DateTime.Compare(executeTime, DateTime.Now) > 0)
                 {
-                    diff = (((DateTime.Now.Minute) % Define.Interval) * 60 * 1000) + (DateTime.Now.Second * 1000);
+                    diff = ((DateTime.Now.Minute % Define.Interval) * 60 * 1000) + (DateTime.Now.Second * 1000);
                     wait = ((Define.Interval * 60 * 1000) - diff) / 1000;
                 }
 
@@ -989,7 +989,7 @@ namespace VelroTec
 
                     for (int i = 0; i < Log.Generation; i++)
                     {
-                        string logFileName = Define.LogFileNameBase.Replace(".xml", (i).ToString() + ".xml");
+                        string logFileName = Define.LogFileNameBase.Replace(".xml", i.ToString() + ".xml");
                         string logFilePath = Define.LogFolderPath + @"\" + logFileName;
 
                         string uploadFilePath = ftpLogServerManagerPath + tmp;
@@ -1014,8 +1014,6 @@ namespace VelroTec
 
         private void DgvServerList_RowContextMenuStripNeeded(object sender, DataGridViewRowContextMenuStripNeededEventArgs e)
         {
-            DataGridView dgv = (DataGridView)sender;
-
             e.ContextMenuStrip = CmsRightClick;
         }
 
@@ -1150,7 +1148,7 @@ namespace VelroTec
             for (int i = 0; i < Log.Generation; i++)
             {
                 // ログを入れる
-                Log.WholeLogList.Add(LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", (i).ToString() + ".xml")));
+                Log.WholeLogList.Add(LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", i.ToString() + ".xml")));
             }
 
             while (true)
@@ -1170,7 +1168,7 @@ namespace VelroTec
                         List<List<LogData>> wholeLogList = new List<List<LogData>>();
                         for (int i = 0; i < Log.Generation; i++)
                         {
-                            wholeLogList.Add(LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", (i).ToString() + ".xml")));
+                            wholeLogList.Add(LogFileAccess.GetLogFromXml(Define.LogSavePath.Replace(".xml", i.ToString() + ".xml")));
                         }
                         Log.WholeLogList = wholeLogList;
                     }
